@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class PrecoAct : MonoBehaviour {
+	void Start() {
+	}
+
+
+	void Update() {
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class RatingBut : TapAct {
+
+	public override void tapLate(Vector3 pos) {
+		UniRate.Instance.OpenRatePage ();
+	}
+}
