@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 
-public enum Cotes { top, left, bottom, right }
+public enum Cotes { top, left, bottom, right, alpha }
 
 public class BordAct : MonoBehaviour
 {

@@ -421,7 +421,7 @@ public class ScoreAct : TapAct {
 		ControllerAct.diff.SetActivate(false, false, false);
 		isFinished = true;
 		endScreen.SetActive(true);
-		endScreen.GetComponent<EndScreen>().Init(score, id, nbshots, mode);
+		endScreen.GetComponent<EndScreen>().Init(score, id, nbshots, mode, cityTxt.text);
 	}
 
 	void SlotFear() {

@@ -431,6 +431,26 @@ public class TableGenerator : MonoBehaviour {
 		StartCoroutine("MorphTable");
 	}
 
+	IEnumerator MorphTable() { // TABLE DEFORMATION IN PLACE (DEFORME), SAME FORM AND COLOURS
+		TableInit();
+		float t = 0.0f;
+
+		while(t < 1) {
+			step = t;
+			UpdateStructure();
+			t += Time.deltaTime*acc;
+			yield return 0;
+		}
+
+		step = 1;
+		isTableInit = false;
+		UpdateStructure();
+
+		verts = nverts = new Vector3[mf.sharedMesh.vertexCount];
+		mf.sharedMesh.vertices.CopyTo(verts,0);
+		mf.sharedMesh.vertices.CopyTo(nverts,0);
+	}
+
 	public void ForceTable(Table tab, bool withcenter = false) {
 
 		amplitude = tab.amplitude;

@@ -1,0 +1,4 @@
+/*
+ * Pages of the options menu.
+ */
+public enum Pages { none, settings, credits, rules }

@@ -1,0 +1,7 @@
+/*
+ * Component of the score's "+" text.
+ */
+using UnityEngine;
+
+public class plusAnim : MonoBehaviour {
+}
