@@ -35,7 +35,19 @@ namespace UnityEngine
 
 	public static class Social
 	{
-		public static ISocialPlatform Active;
+		// Until a platform is activated: a local user who is never signed in, as on a device
+		// without a social service.
+		class Local : ISocialPlatform, ILocalUser
+		{
+			public ILocalUser localUser => this;
+			public bool authenticated => false;
+			public void Authenticate(Action<bool> callback) => callback(false);
+			public void ReportProgress(string achievementID, double progress, Action<bool> callback) => callback(false);
+			public void ReportScore(long score, string board, Action<bool> callback) => callback(false);
+			public void ShowLeaderboardUI() { }
+		}
+
+		public static ISocialPlatform Active = new Local();
 		public static ILocalUser localUser => Active.localUser;
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => Active.ReportProgress(achievementID, progress, callback);
 		public static void ReportScore(long score, string board, Action<bool> callback) => Active.ReportScore(score, board, callback);
