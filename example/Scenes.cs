@@ -96,8 +96,9 @@ public static class Scenes
 		box.Beats = Loops("beat");
 		box.Channel1 = Loops("one");
 		box.Channel2 = Loops("two");
-		box.Channel3 = Loops("three");
-		box.Channel4 = Loops("four");
+		// Only the insane mode's box has the third and fourth channels.
+		box.Channel3 = mode == 2 ? Loops("three") : new AudioClip[0];
+		box.Channel4 = mode == 2 ? Loops("four") : new AudioClip[0];
 		return go;
 	}
 
