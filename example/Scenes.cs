@@ -279,6 +279,7 @@ public static class Scenes
 		score.scOrange = orange;
 		score.achieveMedit = new System.Collections.Generic.List<int> { 3, 10 };
 		score.scoreTxt = Text("score", Vector3.zero);
+		score.scoreTxt.text = "0";
 		score.plusTxt = Text("plus", Vector3.zero);
 		score.compteurTxt = Text("counter", Vector3.zero);
 		score.compteurTxt.GetComponent<Renderer>().enabled = false;

@@ -12,22 +12,25 @@ public static class Play
 	public static void Start()
 	{
 		Dir = Path.Combine(Path.GetTempPath(), "carom-tests", Path.GetRandomFileName());
-		Restart();
-	}
-
-	// As at a new launch on the same phone: what was saved is read again.
-	public static void Restart()
-	{
 		Program.Start(Dir);
 		Printed = new StringWriter();
 		System.Console.SetOut(Printed);
 	}
 
+	// Quits, then launches again on the same phone: what was saved is read again.
+	public static void Restart()
+	{
+		Engine.Quit();
+		Program.Start(Dir);
+	}
+
 	// A game in the given mode, tutorial done, loaded as the menu's items load it; a saved level
 	// makes it a game restored, which opens paused in modes 1 to 3: Resume closes that.
-	public static void Game(int mode, int level = -1)
+	public static void Game(int mode, int level = -1, System.Action saved = null)
 	{
 		Start();
+		Do("wait 0.1");
+		saved?.Invoke();
 		PlayerPrefs.SetInt("tuto", 1);
 		PlayerPrefs.SetInt("tuto1", 1);
 		PlayerPrefs.SetInt("mode", mode);
@@ -36,6 +39,36 @@ public static class Play
 		Engine.LoadScene("frenchy");
 		Do("wait 2.5");
 		if (level >= 0 && mode > 0) Do("tap 0 -6", "wait 1");
+	}
+
+	// A finger put down at from and moved to to, not lifted yet.
+	public static void Hold(float x1, float y1, float x2, float y2)
+	{
+		Input.SetPointer(Camera.main.WorldToScreenPoint(new Vector3(x1, y1)), TouchPhase.Began);
+		Engine.Frame();
+		for (int i = 1; i <= 30; i++)
+		{
+			Input.SetPointer(Camera.main.WorldToScreenPoint(new Vector3(x1 + (x2 - x1) * i / 30, y1 + (y2 - y1) * i / 30)), TouchPhase.Moved);
+			Engine.Frame();
+		}
+	}
+
+	public static void Release()
+	{
+		Input.SetPointer(Input.touches[0].position, TouchPhase.Ended);
+		Engine.Frame();
+		Engine.Frame();
+	}
+
+	// Runs frames until the condition holds, for at most the given seconds.
+	public static bool Until(System.Func<bool> condition, float seconds = 10)
+	{
+		for (int i = 0; i < seconds * 60; i++)
+		{
+			if (condition()) return true;
+			Engine.Frame();
+		}
+		return condition();
 	}
 
 	public static void Do(params string[] commands)

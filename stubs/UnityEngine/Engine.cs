@@ -27,13 +27,14 @@ namespace UnityEngine
 		/// <summary>Clears the world and time, and reads PlayerPrefs from the given folder.</summary>
 		public static void Reset(string persistentDataPath)
 		{
-			foreach (GameObject go in objects) go.destroyed = true;
-			objects.Clear(); destroyQueue.Clear(); routines.Clear(); errors.Clear();
+			foreach (GameObject go in objects.ToArray()) Kill(go); destroyQueue.Clear(); routines.Clear(); errors.Clear();
 			scenes.Clear(); assets.Clear();
 			pendingScene = null; pendingLoad = null;
 			Time.Reset();
 			Input.Clear();
+			Social.Reset();
 			Application.persistentDataPath = persistentDataPath;
+			System.IO.Directory.CreateDirectory(persistentDataPath);
 			Application.loadedLevelName = "";
 			PlayerPrefs.Load();
 		}

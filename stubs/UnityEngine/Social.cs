@@ -48,6 +48,7 @@ namespace UnityEngine
 		}
 
 		public static ISocialPlatform Active = new Local();
+		internal static void Reset() => Active = new Local();
 		public static ILocalUser localUser => Active.localUser;
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => Active.ReportProgress(achievementID, progress, callback);
 		public static void ReportScore(long score, string board, Action<bool> callback) => Active.ReportScore(score, board, callback);
