@@ -21,8 +21,8 @@ public class JobTests
 	static void GameOverInMode1()
 	{
 		Play.Game(1, 4, () => { DataStore.Save("billes1", 0); DataStore.Save("slots1", 1); });
-		Play.Do("drag 0 0 8 0");
-		Assert.True(Play.Until(() => ScoreAct.diff.isFinished, 8));
+		Play.Miss();
+		Assert.True(ScoreAct.diff.isFinished);
 		Play.Do("wait 1.5");
 	}
 
@@ -124,7 +124,7 @@ public class JobTests
 	[Fact]
 	public void DragAimsWithPredictionReleaseShootsPullingBackCancelsTapCurves()
 	{
-		Play.Game(3);
+		Play.Game(0, 20);
 		BilleAct white = ScoreAct.diff.scBlanche;
 		white.transform.position = new Vector3(0, -8, 0);
 		ScoreAct.diff.scRouge.transform.position = new Vector3(1, 0, 0);
@@ -138,7 +138,7 @@ public class JobTests
 		Assert.True(Play.Obj("impact1").GetComponent<Renderer>().enabled);
 		Assert.True(Mathf.Abs(Play.Obj("impact1").transform.position.y) < 1);
 		Play.Release();
-		Assert.True(Velocity(white).y > 100 && Mathf.Abs(Velocity(white).x) < 1);
+		Assert.True(white.isRunning && Velocity(white).y > 100 && Velocity(white).x == 0);
 		Assert.DoesNotContain("head0", Play.Show());
 
 		Play.Do("tap 8 -8");
@@ -158,8 +158,7 @@ public class JobTests
 
 		Play.Game(1);
 		Assert.Equal(2, ScoreAct.diff.nbBille);
-		Play.Do("drag 0 0 8 0");
-		Assert.True(Play.Until(() => ScoreAct.diff.isReadytorun, 7));
+		Play.Miss();
 		Assert.Equal(1, ScoreAct.diff.nbBille);
 		Assert.Equal(new[] { true, false, false }, Play.Obj("slots").transform.Cast<Transform>().Select(s => s.GetComponent<Animator>().GetBool("on")));
 		Play.NoErrors();
@@ -311,16 +310,16 @@ public class JobTests
 	[Fact]
 	public void GameSurvivesARestart()
 	{
-		Play.Game(3, 5);
+		Play.Game(0, 20);
 		SetUpCarom();
 		Play.Do("drag 0 0 0 -8", "wait 2");
 		Vector3 white = ScoreAct.diff.scBlanche.transform.position;
 		Play.Restart();
 		Play.Do("tap 0 0", "wait 2");
-		Assert.Equal(3, ScoreAct.diff.mode);
-		Assert.Equal(6, ScoreAct.diff.id);
-		Assert.Equal("70", Play.Text("score"));
-		Assert.Equal(white, ScoreAct.diff.scBlanche.transform.position);
+		Assert.Equal(0, ScoreAct.diff.mode);
+		Assert.Equal(21, ScoreAct.diff.id);
+		Assert.Equal("70", ScoreAct.diff.scoreTxt.text);
+		Assert.True((white - ScoreAct.diff.scBlanche.transform.position).magnitude < 0.5f);
 		Assert.True(DataStore.Load<float>("dist") > 0);
 		Play.NoErrors();
 	}

@@ -41,11 +41,11 @@ public static class Play
 		if (level >= 0 && mode > 0) Do("tap 0 -6", "wait 1");
 	}
 
-	// A finger put down at from and moved to to, not lifted yet.
-	public static void Hold(float x1, float y1, float x2, float y2)
+	// A finger put down at from (or already there) and moved to to, not lifted yet.
+	public static void Hold(float x1, float y1, float x2, float y2, bool down = true)
 	{
-		Input.SetPointer(Camera.main.WorldToScreenPoint(new Vector3(x1, y1)), TouchPhase.Began);
-		Engine.Frame();
+		if (down) Input.SetPointer(Camera.main.WorldToScreenPoint(new Vector3(x1, y1)), TouchPhase.Began);
+		if (down) Engine.Frame();
 		for (int i = 1; i <= 30; i++)
 		{
 			Input.SetPointer(Camera.main.WorldToScreenPoint(new Vector3(x1 + (x2 - x1) * i / 30, y1 + (y2 - y1) * i / 30)), TouchPhase.Moved);
@@ -69,6 +69,18 @@ public static class Play
 			Engine.Frame();
 		}
 		return condition();
+	}
+
+	// A shot that touches neither the red nor the orange ball, taken out of play meanwhile.
+	public static void Miss()
+	{
+		GameObject rouge = ScoreAct.diff.scRouge.gameObject, orange = ScoreAct.diff.scOrange.gameObject;
+		rouge.SetActive(false);
+		orange.SetActive(false);
+		Do("drag 0 0 8 0");
+		Until(() => ScoreAct.diff.isReadytorun || ScoreAct.diff.isFinished, 8);
+		rouge.SetActive(true);
+		orange.SetActive(true);
 	}
 
 	public static void Do(params string[] commands)
