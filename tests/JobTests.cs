@@ -9,14 +9,6 @@ public class JobTests
 {
 	static Vector3 Velocity(BilleAct ball) => ball.GetComponent<Rigidbody2D>().velocity;
 
-	// Puts the red and orange balls just ahead of the white one, so that a shot upward touches both.
-	static void SetUpCarom()
-	{
-		Vector3 white = ScoreAct.diff.scBlanche.transform.position;
-		ScoreAct.diff.scRouge.transform.position = white + new Vector3(1, 1.2f, 0);
-		ScoreAct.diff.scOrange.transform.position = white + new Vector3(-1, 1.2f, 0);
-	}
-
 	// Mode 1 down to its last slot and no ball, then a shot that touches nothing.
 	static void GameOverInMode1()
 	{
@@ -150,7 +142,7 @@ public class JobTests
 	public void CaromScoresAndSavesTheLevelAMissCostsABallInMode1()
 	{
 		Play.Game(3, 5);
-		SetUpCarom();
+		Play.SetUpCarom();
 		Play.Do("drag 0 0 0 -8", "wait 1");
 		Assert.Equal("70", Play.Text("score"));
 		Assert.Equal(6, ScoreAct.diff.id);
@@ -256,7 +248,7 @@ public class JobTests
 	{
 		// 1: slots; a full row turns ultra.
 		Play.Game(1, 4, () => { DataStore.Save("billes1", 2); DataStore.Save("slots1", 3); });
-		SetUpCarom();
+		Play.SetUpCarom();
 		Play.Do("drag 0 0 0 -8", "wait 1");
 		Assert.Equal(3, ScoreAct.diff.nbBille);
 		Assert.Equal("ULTRA", Play.Text("plus"));
@@ -311,7 +303,7 @@ public class JobTests
 	public void GameSurvivesARestart()
 	{
 		Play.Game(0, 20);
-		SetUpCarom();
+		Play.SetUpCarom();
 		Play.Do("drag 0 0 0 -8", "wait 2");
 		Vector3 white = ScoreAct.diff.scBlanche.transform.position;
 		Play.Restart();
@@ -415,7 +407,7 @@ public class JobTests
 		Assert.True(Play.Until(() => cam.position != new Vector3(0, 0, -10), 2));
 
 		Play.Game(3, 5);
-		SetUpCarom();
+		Play.SetUpCarom();
 		Play.Do("drag 0 0 0 -8");
 		Assert.True(Play.Until(() => Time.timeScale < 0.7f && Camera.main.orthographicSize < 28, 1));
 		Play.Do("wait 2");

@@ -71,6 +71,17 @@ public static class Play
 		return condition();
 	}
 
+	// Puts the balls at rest, the red and orange ones just ahead of the white, so that a shot
+	// upward touches both.
+	public static void SetUpCarom()
+	{
+		Transform white = ScoreAct.diff.scBlanche.transform;
+		ScoreAct.diff.scRouge.transform.position = white.position + new Vector3(1, 1.2f, 0);
+		ScoreAct.diff.scOrange.transform.position = white.position + new Vector3(-1, 1.2f, 0);
+		foreach (BilleAct ball in new[] { ScoreAct.diff.scBlanche, ScoreAct.diff.scRouge, ScoreAct.diff.scOrange })
+			ball.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+	}
+
 	// A shot that touches neither the red nor the orange ball, taken out of play meanwhile.
 	public static void Miss()
 	{

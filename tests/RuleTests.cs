@@ -8,9 +8,7 @@ public class RuleTests
 
 	static void Carom()
 	{
-		Vector3 white = ScoreAct.diff.scBlanche.transform.position;
-		ScoreAct.diff.scRouge.transform.position = white + new Vector3(1, 1.2f, 0);
-		ScoreAct.diff.scOrange.transform.position = white + new Vector3(-1, 1.2f, 0);
+		Play.SetUpCarom();
 		Play.Do("drag 0 0 0 -8");
 		Assert.True(Play.Until(() => ScoreAct.diff.isReadytorun, 8));
 	}

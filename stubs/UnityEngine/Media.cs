@@ -14,7 +14,6 @@ namespace UnityEngine
 		public Material() { }
 		public Material(Material source) { name = source.name; color = source.color; }
 		public void SetFloat(string property, float value) => floats[property] = value;
-		public float GetFloat(string property) => floats.TryGetValue(property, out float v) ? v : 0;
 	}
 
 	public class Renderer : Component
@@ -89,10 +88,9 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		public bool isPaused { get; private set; }
-		public int emitted { get; private set; }
 		public void Play() => isPaused = false;
 		public void Pause() => isPaused = true;
-		public void Emit(int count) => emitted += count;
+		public void Emit(int count) { }
 	}
 
 	public class Animator : Behaviour

@@ -33,7 +33,6 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original) => Engine.Clone(original, null, null);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, position, rotation);
-		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, null);
 
 		// Returns an array of the asked type, so that callers may cast it to GameObject[].
 		public static Object[] FindObjectsOfType(Type type)
@@ -227,8 +226,6 @@ namespace UnityEngine
 		}
 
 		public Transform FindChild(string childName) => children.Find(c => c.name == childName);
-		public Transform Find(string childName) => FindChild(childName);
-		public Transform GetChild(int index) => children[index];
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
 		public new T GetComponentInChildren<T>()

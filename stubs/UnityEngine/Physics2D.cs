@@ -59,7 +59,6 @@ namespace UnityEngine
 		public Collider2D collider;
 		public Transform transform => collider.transform;
 		public GameObject gameObject => collider.gameObject;
-		public Rigidbody2D rigidbody => collider.GetComponent<Rigidbody2D>();
 		public ContactPoint2D[] contacts;
 	}
 

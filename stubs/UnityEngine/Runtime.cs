@@ -34,13 +34,12 @@ namespace UnityEngine
 		public static float dpi = 320;
 	}
 
-	public enum KeyCode { None, R, Escape, Space, Return }
+	public enum KeyCode { None, R }
 	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
 		public TouchPhase phase;
 	}
@@ -98,14 +97,10 @@ namespace UnityEngine
 
 		public static bool HasKey(string key) => values.ContainsKey(key);
 		public static void DeleteKey(string key) => values.Remove(key);
-		public static void DeleteAll() => values.Clear();
 		public static void SetInt(string key, int value) => values[key] = JsonSerializer.SerializeToElement(value);
-		public static void SetFloat(string key, float value) => values[key] = JsonSerializer.SerializeToElement(value);
 		public static void SetString(string key, string value) => values[key] = JsonSerializer.SerializeToElement(value);
 		public static int GetInt(string key, int defaultValue = 0) =>
 			values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int v) ? v : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0) =>
-			values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
 		public static string GetString(string key, string defaultValue = "") =>
 			values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
 	}
