@@ -29,7 +29,6 @@ public class JobTests
 		Play.Do("wait 1.5");
 		Assert.Equal("frenchy", Application.loadedLevelName);
 		Assert.Equal(0, PlayerPrefs.GetInt("mode"));
-		Assert.Equal(Play.Text("tutotext"), Play.Text("tutotext"));
 		Assert.True(Play.Obj("tutotext").activeSelf);
 
 		PlayerPrefs.DeleteKey("mode");
@@ -368,10 +367,12 @@ public class JobTests
 
 		Play.Game(2);
 		Assert.Equal(2, JukeBox.diff.mode);
-		Assert.False(JukeBox.diff.Channels[3].isPlaying);
 		ScoreAct.diff.nbInsane = 100000;
-		Play.Do("wait 90");
-		Assert.True(JukeBox.diff.Channels[3].isPlaying || JukeBox.diff.Channels[3].clip != null);
+		Play.Do("wait 75");
+		Assert.NotNull(JukeBox.diff.Channels[2].clip);
+		Assert.Null(JukeBox.diff.Channels[3].clip);
+		Play.Do("wait 15");
+		Assert.NotNull(JukeBox.diff.Channels[3].clip);
 		Play.NoErrors();
 	}
 

@@ -53,7 +53,7 @@ namespace UnityEngine
 		public static void LoadScene(string name)
 		{
 			foreach (GameObject go in objects.ToArray())
-				if (!go.transform.root.gameObject.keptOnLoad) { if (go.transform.parent == null) DestroyNow(go); }
+				if (go.transform.parent == null && !go.keptOnLoad) DestroyNow(go);
 			Application.loadedLevelName = name;
 			Time.levelStart = Time.time;
 			building = true;
@@ -178,10 +178,10 @@ namespace UnityEngine
 		{
 			GameObject src = original is Component oc ? oc.gameObject : (GameObject)original;
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-			bool wasBuilding = makingAssets;
+			bool wasMakingAssets = makingAssets;
 			makingAssets = false;
 			GameObject copy = CloneTree(src, null, map);
-			makingAssets = wasBuilding;
+			makingAssets = wasMakingAssets;
 			copy.name = src.name + "(Clone)";
 			foreach (var pair in map)
 				if (pair.Key is Component c) CopyFields(c, (Component)pair.Value, map);
@@ -196,10 +196,10 @@ namespace UnityEngine
 			var go = new GameObject(src.name) { tag = src.tag, layer = src.layer, active = src.active };
 			map[src] = go;
 			map[src.transform] = go.transform;
+			if (parent != null) go.transform.parent = parent;
 			go.transform.localPosition = src.transform.localPosition;
 			go.transform.localRotation = src.transform.localRotation;
 			go.transform.localScale = src.transform.localScale;
-			if (parent != null) { go.transform.parent = parent; go.transform.localPosition = src.transform.localPosition; go.transform.localRotation = src.transform.localRotation; go.transform.localScale = src.transform.localScale; }
 			foreach (Component c in src.components)
 			{
 				if (c is Transform) continue;
