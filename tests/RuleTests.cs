@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -80,7 +81,7 @@ public class RuleTests
 		Play.Miss();
 		Assert.Equal(1, ScoreAct.diff.nbSlots);
 		Assert.False(ScoreAct.diff.isFinished);
-		Assert.Equal(1, Play.Obj("slots").transform.childCount);
+		Assert.Single(Play.Obj("slots").transform.Cast<Transform>());
 		Play.Do("wait 1");
 		Play.Miss();
 		Assert.True(ScoreAct.diff.isFinished);

@@ -168,7 +168,7 @@ namespace UnityEngine
 		public float pitch = 1;
 		[NonSerialized] double start, end = double.MinValue;
 
-		public bool isPlaying => clip != null && AudioSettings.dspTime < end;
+		public bool isPlaying => clip != null && AudioSettings.dspTime >= start && AudioSettings.dspTime < end;
 		public void Play() => PlayScheduled(AudioSettings.dspTime);
 		public void PlayDelayed(float delay) => PlayScheduled(AudioSettings.dspTime + delay);
 		public void PlayScheduled(double time)

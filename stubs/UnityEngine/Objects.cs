@@ -119,9 +119,7 @@ namespace UnityEngine
 		public override string name { get => gameObject.name; set => gameObject.name = value; }
 		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
-		public Component GetComponent(Type type) => gameObject.GetComponent(type);
 		public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-		public void SendMessage(string method, SendMessageOptions options) => gameObject.SendMessage(method, null, options);
 	}
 
 	public class Behaviour : Component
@@ -203,7 +201,6 @@ namespace UnityEngine
 			}
 		}
 		public Transform root => _parent == null ? this : _parent.root;
-		public int childCount => children.Count;
 
 		public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 		public Quaternion rotation

@@ -26,7 +26,6 @@ namespace UnityEngine
 	{
 		public bool isTrigger;
 		public PhysicsMaterial2D sharedMaterial;
-		public Vector2 offset;
 	}
 
 	public class CircleCollider2D : Collider2D
@@ -109,19 +108,19 @@ namespace UnityEngine
 			{
 				case CircleCollider2D circle:
 					Vector3 scale = t.lossyScale;
-					s.c = t.TransformPoint(col.offset);
+					s.c = t.position;
 					s.r = circle.radius * Math.Max(Math.Abs(scale.x), Math.Abs(scale.y));
 					break;
 				case BoxCollider2D box:
 					Vector2 h = box.size / 2;
 					s.pts = new Vector2[] {
-						t.TransformPoint(col.offset + new Vector2(-h.x, -h.y)), t.TransformPoint(col.offset + new Vector2(h.x, -h.y)),
-						t.TransformPoint(col.offset + new Vector2(h.x, h.y)), t.TransformPoint(col.offset + new Vector2(-h.x, h.y)) };
+						t.TransformPoint(new Vector2(-h.x, -h.y)), t.TransformPoint(new Vector2(h.x, -h.y)),
+						t.TransformPoint(new Vector2(h.x, h.y)), t.TransformPoint(new Vector2(-h.x, h.y)) };
 					break;
 				case PolygonCollider2D poly:
 					Vector2[] raw = poly.raw;
 					s.pts = new Vector2[raw.Length];
-					for (int i = 0; i < raw.Length; i++) s.pts[i] = t.TransformPoint(raw[i] + col.offset);
+					for (int i = 0; i < raw.Length; i++) s.pts[i] = t.TransformPoint(raw[i]);
 					break;
 			}
 			return s;
