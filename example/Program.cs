@@ -38,6 +38,8 @@ public static class Program
 			case "key": Input.ReleaseKey(Enum.Parse<KeyCode>(w[1], true)); Engine.Frame(); break;
 			case "orient": Input.deviceOrientation = Enum.Parse<DeviceOrientation>(w[1], true); break;
 			case "show": Show(output); break;
+			// Nothing in the game starts its demo but this pref, which ControllerAct reads as a game starts.
+			case "demo": PlayerPrefs.SetInt("automode", 1); break;
 			case "quit": Engine.Quit(); return false;
 			case "": break;
 			default: output.WriteLine("unknown command: " + line); break;

@@ -421,7 +421,7 @@ public class JobTests
 	public void DemoPlaysByItselfAndRestartsAFinishedGame()
 	{
 		Play.Game(3);
-		ControllerAct.diff.AutoMode();
+		Play.Do("demo", "key R", "wait 1.2");
 		Assert.True(Play.Until(() => ScoreAct.diff.scBlanche.isRunning, 3));
 		ScoreAct first = ScoreAct.diff;
 		first.isFinished = true;
