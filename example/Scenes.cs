@@ -18,6 +18,8 @@ public static class Scenes
 		Engine.AddAsset("system/social", () => { var go = new GameObject("social"); go.AddComponent<SocialAct>(); go.AddComponent<Diffusion>(); return go; });
 		Engine.AddAsset("system/nomusicbox", () => MusicBox(-1));
 		for (int mode = 0; mode < 4; mode++) { int m = mode; Engine.AddAsset("system/jukebox" + m, () => MusicBox(m)); }
+		for (int form = 0; form < 14; form++) { int f = form; Engine.AddAsset("sounds0/" + f, () => Clip("table" + f, 2)); }
+		foreach (string sound in new[] { "openm", "closem" }) Engine.AddAsset("sounds/" + sound, () => Clip(sound, 0.5f));
 		Engine.AddAsset("billeOn", () => { var go = Sprite("billeOn", Vector3.zero).gameObject; go.AddComponent<Animator>(); return go; });
 	}
 

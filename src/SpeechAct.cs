@@ -1,5 +1,5 @@
 /*
- * Scene singleton that holds the UI texts, read from a text resource of "key=text" lines; a key
+ * Scene singleton that holds the UI texts, read from system/speech, "key=text" lines; a key
  * that comes again gives its next index. SetSpecialFont puts the texts' font on a TextMesh.
  */
 using UnityEngine;
@@ -9,13 +9,12 @@ public class SpeechAct : MonoBehaviour {
 	public static SpeechAct diff;
 
 	public Font font;
-	public string textsPath = "system/speech";
 
 	Dictionary<string, List<string>> texts = new Dictionary<string, List<string>>();
 
 	void Awake() {
 		diff = this;
-		TextAsset asset = (TextAsset)Resources.Load(textsPath, typeof(TextAsset));
+		TextAsset asset = (TextAsset)Resources.Load("system/speech", typeof(TextAsset));
 		foreach(string line in asset.text.Split('\n')) {
 			int sep = line.IndexOf('=');
 			if(sep < 1) continue;

@@ -364,6 +364,9 @@ public class JobTests
 		Assert.True(JukeBox.diff.GetComponent<AudioSource>().isPlaying);
 		Play.Do("tap -15.9 29", "wait 1");
 		Assert.Equal(new float[] { 0, 0, 1, 0, 0 }, JukeBox.diff.MasterMix.weights);
+		Assert.Equal("openm", JukeBox.diff.External.clip.name);
+		Play.Do("tap 0 -6", "wait 1");
+		Assert.Equal("closem", JukeBox.diff.External.clip.name);
 
 		Play.Game(2);
 		Assert.Equal(2, JukeBox.diff.mode);
