@@ -71,13 +71,17 @@ public static class Play
 		return condition();
 	}
 
-	// Puts the balls at rest, the red and orange ones just ahead of the white, so that a shot
-	// upward touches both.
+	// Puts the balls at rest where neither the border nor the centre piece reaches them, the red
+	// and orange ones just ahead of the white, so that a shot upward touches both.
 	public static void SetUpCarom()
 	{
+		Vector3 red = new Vector3(1, 1.2f, 0), orange = new Vector3(-1, 1.2f, 0);
+		Vector3[] spots = { new Vector3(0, -3), new Vector3(0, -9), new Vector3(0, 5), new Vector3(-5, -3), new Vector3(5, -3) };
+		ScoreAct.diff.scBlanche.transform.position = spots.First(p =>
+			new[] { p, p + red, p + orange }.All(b => !Physics2D.OverlapCircle(b, 1, 1 << 8)));
 		Transform white = ScoreAct.diff.scBlanche.transform;
-		ScoreAct.diff.scRouge.transform.position = white.position + new Vector3(1, 1.2f, 0);
-		ScoreAct.diff.scOrange.transform.position = white.position + new Vector3(-1, 1.2f, 0);
+		ScoreAct.diff.scRouge.transform.position = white.position + red;
+		ScoreAct.diff.scOrange.transform.position = white.position + orange;
 		foreach (BilleAct ball in new[] { ScoreAct.diff.scBlanche, ScoreAct.diff.scRouge, ScoreAct.diff.scOrange })
 			ball.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
 	}

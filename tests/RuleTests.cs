@@ -61,10 +61,16 @@ public class RuleTests
 		Carom();
 		Assert.Equal("21", Play.Text("score"));
 
-		// Insane: the points triple at each carom.
+		// Insane: the points triple at each carom, taken while a fallen table stands still.
 		Play.Game(2);
-		Carom();
-		Carom();
+		bool down = false;
+		TableGenerator.diff.OnTableDown += () => down = true;
+		for (int i = 0; i < 2; i++)
+		{
+			down = false;
+			Assert.True(Play.Until(() => down, 5));
+			Carom();
+		}
 		Assert.Equal("28", Play.Text("score"));
 
 		// Score: 70 a carom.

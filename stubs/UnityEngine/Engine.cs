@@ -27,7 +27,8 @@ namespace UnityEngine
 		/// <summary>Clears the world and time, and reads PlayerPrefs from the given folder.</summary>
 		public static void Reset(string persistentDataPath)
 		{
-			foreach (GameObject go in objects.ToArray()) Kill(go); destroyQueue.Clear(); routines.Clear(); errors.Clear();
+			foreach (GameObject go in objects.ToArray()) Kill(go);
+			destroyQueue.Clear(); routines.Clear(); errors.Clear();
 			scenes.Clear(); assets.Clear();
 			pendingScene = null; pendingLoad = null;
 			Time.Reset();
@@ -218,7 +219,7 @@ namespace UnityEngine
 				{
 					if (f.IsNotSerialized || f.IsInitOnly) continue;
 					bool engine = t.Assembly == typeof(Engine).Assembly;
-					if (!engine && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+					if (!engine && !f.IsPublic) continue;
 					f.SetValue(to, Remap(f.GetValue(from), map));
 				}
 		}
@@ -324,8 +325,6 @@ namespace UnityEngine
 		public bool isDone { get; internal set; }
 	}
 
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)]
