@@ -66,9 +66,8 @@ public class JobTests
 	[Fact]
 	public void OptionsOpenTheSettingsThenTheRulesAndCreditsPages()
 	{
-		Play.Start();
-		PlayerPrefs.SetInt("tuto", 1);
-		Play.Do("tap 0 0", "wait 2", "tap 13 26", "wait 1");
+		Play.Menu();
+		Play.Do("tap 13 26", "wait 1");
 		Assert.Equal("Settings", Play.Text("settingtitle"));
 		Assert.True(Play.Obj("rating").activeSelf && TouchAct.diff.isOptionOnly);
 		Assert.False(Play.Obj("share").GetComponent<Renderer>().enabled);
@@ -93,9 +92,8 @@ public class JobTests
 	[Fact]
 	public void SoundSwitchesFlipAreSavedAndRebuildTheMusicBox()
 	{
-		Play.Start();
-		PlayerPrefs.SetInt("tuto", 1);
-		Play.Do("tap 0 0", "wait 2", "tap 13 26", "wait 1");
+		Play.Menu();
+		Play.Do("tap 13 26", "wait 1");
 		JukeBox first = JukeBox.diff;
 		Play.Do("tap -6 -10", "wait 1");
 		Assert.Equal(-1, PlayerPrefs.GetInt("sfx"));
@@ -338,9 +336,8 @@ public class JobTests
 		Assert.True(File.Exists(png));
 		Assert.True(Play.Obj("endscreen"));
 
-		Play.Start();
-		PlayerPrefs.SetInt("tuto", 1);
-		Play.Do("tap 0 0", "wait 2", "tap 16.875 0", "wait 1");
+		Play.Menu();
+		Play.Do("tap 16.875 0", "wait 1");
 		Assert.Contains("text=I play #MagicShot ! via @MagicShotScore http://play.google.com/store/apps/details?id=com.Fentafen.Billard stream=\n", Play.Printed.ToString().Replace("\r", ""));
 		Play.NoErrors();
 	}
@@ -348,9 +345,8 @@ public class JobTests
 	[Fact]
 	public void RateButtonOpensTheRatingPage()
 	{
-		Play.Start();
-		PlayerPrefs.SetInt("tuto", 1);
-		Play.Do("tap 0 0", "wait 2", "tap 13 26", "wait 1", "tap 0 10", "wait 1");
+		Play.Menu();
+		Play.Do("tap 13 26", "wait 1", "tap 0 10", "wait 1");
 		Assert.Contains("Rating page opened", Play.Printed.ToString());
 		Play.NoErrors();
 	}

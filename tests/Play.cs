@@ -24,6 +24,14 @@ public static class Play
 		Program.Start(Dir);
 	}
 
+	// A launch after the tutorial, with no game saved: a tap on the title opens the menu.
+	public static void Menu()
+	{
+		Start();
+		PlayerPrefs.SetInt("tuto", 1);
+		Do("tap 0 0", "wait 2");
+	}
+
 	// A game in the given mode, tutorial done, loaded as the menu's items load it; a saved level
 	// makes it a game restored, which opens paused in modes 1 to 3: Resume closes that.
 	public static void Game(int mode, int level = -1, System.Action saved = null)
