@@ -137,13 +137,18 @@ namespace UnityEngine
 			if (m.enabled && !m.isOn && m.gameObject.activeInHierarchy) { m.isOn = true; Call(m, "OnEnable"); }
 		}
 
+		internal static void Disable(MonoBehaviour m)
+		{
+			if (m.isOn) { m.isOn = false; Call(m, "OnDisable"); }
+		}
+
 		internal static void Sleep(GameObject go)
 		{
 			foreach (Component c in go.components.ToArray())
 				if (c is MonoBehaviour m)
 				{
 					m.StopAllCoroutines();
-					if (m.isOn) { m.isOn = false; Call(m, "OnDisable"); }
+					Disable(m);
 				}
 			foreach (Transform t in go.transform.children.ToArray())
 				if (t.gameObject.active) Sleep(t.gameObject);
@@ -154,7 +159,7 @@ namespace UnityEngine
 			if (!o) return;
 			if (o is Component comp && !(o is Transform))
 			{
-				if (comp is MonoBehaviour m) { m.StopAllCoroutines(); if (m.isOn) { m.isOn = false; Call(m, "OnDisable"); } }
+				if (comp is MonoBehaviour m) { m.StopAllCoroutines(); Disable(m); }
 				comp.destroyed = true;
 				comp.gameObject.components.Remove(comp);
 				return;

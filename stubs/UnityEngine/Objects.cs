@@ -135,7 +135,7 @@ namespace UnityEngine
 				if (this is MonoBehaviour m && !gameObject.isAsset && !Engine.building && gameObject.activeInHierarchy)
 				{
 					if (value) Engine.WakeComponent(m);
-					else if (m.isOn) { m.isOn = false; Engine.Call(m, "OnDisable"); }
+					else Engine.Disable(m);
 				}
 			}
 		}
@@ -233,7 +233,7 @@ namespace UnityEngine
 			foreach (Transform t in children)
 			{
 				T found = t.GetComponentInChildren<T>();
-				if (found != null && !(found is Object o && !o)) return found;
+				if (found != null) return found;
 			}
 			return default;
 		}
