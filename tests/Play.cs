@@ -84,7 +84,7 @@ public static class Play
 	public static void SetUpCarom()
 	{
 		Vector3 red = new Vector3(1, 1.2f, 0), orange = new Vector3(-1, 1.2f, 0);
-		Vector3[] spots = { new Vector3(0, -3), new Vector3(0, -9), new Vector3(0, 5), new Vector3(-5, -3), new Vector3(5, -3) };
+		var spots = from y in new[] { -3f, -9, 5, -6, 2, 9, -12 } from x in new[] { 0f, -5, 5, -8, 8 } select new Vector3(x, y);
 		ScoreAct.diff.scBlanche.transform.position = spots.First(p =>
 			new[] { p, p + red, p + orange }.All(b => !Physics2D.OverlapCircle(b, 1, 1 << 8)));
 		Transform white = ScoreAct.diff.scBlanche.transform;
