@@ -132,6 +132,11 @@ public class JobTests
 
 		Play.Do("tap 8 -8");
 		Assert.True(white.traine[0].enabled);
+
+		// The tutorial table places the balls as the drag begins: the tap still curves the shot.
+		Play.Start();
+		Play.Do("wait 1", "tap 0 0", "wait 2", "drag 0 0 -1 -8", "wait 0.05", "tap 6 -10");
+		Assert.True(ScoreAct.diff.scBlanche.traine[0].enabled);
 		Play.NoErrors();
 	}
 

@@ -295,7 +295,7 @@ namespace UnityEngine
 			switch (c.wait)
 			{
 				case WaitForSeconds _: return Time.time >= c.until;
-				case Coroutine inner: return inner.done;
+				case Coroutine inner: return inner.done && !inner.stopped;
 				case AsyncOperation op: return op.isDone;
 				default: return true;
 			}

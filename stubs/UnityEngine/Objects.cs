@@ -146,7 +146,7 @@ namespace UnityEngine
 		internal MonoBehaviour owner;
 		internal string methodName;
 		internal IEnumerator routine;
-		internal bool done;
+		internal bool done, stopped;
 		internal object wait;
 		internal double until;
 		internal int frame;
@@ -168,11 +168,11 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName)
 		{
 			foreach (Coroutine c in Engine.routines)
-				if (c.owner == (object)this && c.methodName == methodName) c.done = true;
+				if (c.owner == (object)this && c.methodName == methodName) c.done = c.stopped = true;
 		}
 		public void StopAllCoroutines()
 		{
-			foreach (Coroutine c in Engine.routines) if (c.owner == (object)this) c.done = true;
+			foreach (Coroutine c in Engine.routines) if (c.owner == (object)this) c.done = c.stopped = true;
 		}
 	}
 
