@@ -266,7 +266,7 @@ public static class Scenes
 		BordAct Wall(Cotes cote)
 		{
 			GameObject go = Obj("bord" + cote, Vector3.zero);
-			go.AddComponent<BoxCollider2D>().size = cote == Cotes.top || cote == Cotes.bottom ? new Vector2(200, 10) : new Vector2(10, 200);
+			go.AddComponent<BoxCollider2D>().size = cote == Cotes.top || cote == Cotes.bottom ? new Vector2(200, 40) : new Vector2(40, 200);
 			var bord = go.AddComponent<BordAct>();
 			bord.cote = cote;
 			return bord;

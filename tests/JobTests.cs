@@ -237,6 +237,12 @@ public class JobTests
 		Play.Game(0, 2763);
 		Assert.Equal("The End", Play.Text("city"));
 		Assert.Null(Play.Obj("rouge"));
+		// Its fifth change makes a gaps table: a ball out through the gap on the right wraps round.
+		Play.Do("wait 14");
+		ScoreAct.diff.scBlanche.transform.position = Enumerable.Range(-28, 57).Select(y => new Vector3(15, y)).First(p => !Physics2D.OverlapCircle(p, 1, 1 << 8));
+		ScoreAct.diff.scBlanche.GetComponent<Rigidbody2D>().velocity = new Vector2(8, 0);
+		Assert.True(Play.Until(() => Play.Obj("rouge") && Play.Obj("orange"), 2));
+		Assert.True(ScoreAct.diff.scBlanche.transform.position.x < 0);
 
 		Play.Game(0, 61);
 		Assert.Equal("Beersheba", Play.Text("city"));
