@@ -416,6 +416,7 @@ public class ScoreAct : TapAct {
 	}
 
 	void End() {
+		StopCoroutine("Saving");
 		twitterBut.SetActive(true);
 		TouchAct.diff.ResetPlay();
 		ControllerAct.diff.SetActivate(false, false, false);

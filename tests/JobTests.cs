@@ -301,6 +301,13 @@ public class JobTests
 		Assert.Equal(1, ScoreAct.diff.mode);
 		Assert.False(ScoreAct.diff.isFinished);
 
+		// A Retry whose spin second holds a tick of the game's Saving loop, which ran on after the end.
+		Play.Game(1, 4, () => { DataStore.Save("billes1", 0); DataStore.Save("slots1", 1); });
+		Play.Miss();
+		Play.Until(() => PlayerPrefs.HasKey("level1"));
+		Play.Do("wait 9", "tap 0 -6", "wait 2");
+		Assert.Null(Play.Obj("resume"));
+
 		GameOverInMode1();
 		Play.Do("tap 0 -14", "wait 2");
 		Assert.Equal("menu", Application.loadedLevelName);
