@@ -10,12 +10,12 @@ public class JobTests
 	static Vector3 Velocity(BilleAct ball) => ball.GetComponent<Rigidbody2D>().velocity;
 
 	// Mode 1 down to its last slot and no ball, then a shot that touches nothing.
-	static void GameOverInMode1(float settle = 1.5f)
+	static void GameOverInMode1(string settle = "wait 1.5")
 	{
 		Play.Game(1, 4, () => { DataStore.Save("billes1", 0); DataStore.Save("slots1", 1); });
 		Play.Miss();
 		Assert.True(ScoreAct.diff.isFinished);
-		Play.Do("wait " + settle);
+		Play.Do(settle);
 	}
 
 	[Fact]
@@ -302,7 +302,7 @@ public class JobTests
 		Assert.False(ScoreAct.diff.isFinished);
 
 		// A Retry whose spin second holds a tick of the game's Saving loop, which ran on after the end.
-		GameOverInMode1(0);
+		GameOverInMode1("wait 0");
 		Play.Until(() => PlayerPrefs.HasKey("level1"));
 		Play.Do("wait 9", "tap 0 -6", "wait 2");
 		Assert.Null(Play.Obj("resume"));
