@@ -124,9 +124,7 @@ public class AutoText : MonoBehaviour {
 			
 			switch(curTween){
 				case Tweens.linear : 
-					// Linear uses raw seconds, so with closeTime 0.8 the last frame reaches about
-					// 0.8 before the final snap.
-					tt = (float)t;
+					tt = (float)(t*multit);
 					break;
 				case Tweens.fall : 
 					tt = (float)Easing.BounceEaseOut(t,0.7f,0.3f,curTime);
@@ -155,8 +153,8 @@ public class AutoText : MonoBehaviour {
 			transform.position = target;
 		}
 		
-		// A finished run counts as a close when curTween equals closeTween.
-		if(UnactiveParentOnClose && curTween == closeTween){
+		// A finished run counts as a close when MenuOff started it (curAlpha 0).
+		if(UnactiveParentOnClose && curAlpha == 0){
 			transform.parent.gameObject.SetActive(false);
 		}
 		

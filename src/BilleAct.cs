@@ -260,9 +260,10 @@ public class BilleAct : MonoBehaviour
         if (!isBlanche)
             return true;
 
-        if (Physics2D.OverlapCircleNonAlloc(transform.position + force.normalized * 0.5f, 0.8f, colliders, billemask) > 0)
+        int found = Physics2D.OverlapCircleNonAlloc(transform.position + force.normalized * 0.5f, 0.8f, colliders, billemask);
+        if (found > 0)
         {
-            for (int i = 0; i < colliders.Length; i++)
+            for (int i = 0; i < found; i++)
             {
                 if (colliders[i])
                 {
@@ -411,9 +412,10 @@ public class BilleAct : MonoBehaviour
     {
         if (!isRunning) return;
 
-        if (Physics2D.OverlapCircleNonAlloc(transform.position, 4f * size, colliders) > 0)
+        int found = Physics2D.OverlapCircleNonAlloc(transform.position, 4f * size, colliders);
+        if (found > 0)
         {
-            for (int i = 0; i < colliders.Length; i++)
+            for (int i = 0; i < found; i++)
             {
                 if (colliders[i])
                 {
@@ -497,7 +499,7 @@ public class BilleAct : MonoBehaviour
         float tmax = 1.5f;
         while (t < tmax && isRunning)
         {
-            float sin = (1 + Mathf.Sin((3 * Mathf.PI) / 2 + 2 * Mathf.PI * (t / tmax)) / 2) * effectMagnitude;
+            float sin = (1 + Mathf.Sin((3 * Mathf.PI) / 2 + 2 * Mathf.PI * (t / tmax))) / 2 * effectMagnitude;
             GetComponent<Rigidbody2D>().AddForce(effectOrientation * sin);
             t += Time.deltaTime;
             yield return 0;

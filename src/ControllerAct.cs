@@ -371,7 +371,7 @@ public class ControllerAct : TapAct {
 						velocity=Quaternion.AngleAxis(bsigne*sin*54, Vector3.forward) *velocity;
 						lastpo2D = last_pos + (velocity.normalized*2);
 						
-						hit = Physics2D.CircleCast(lastpo2D, 0.75f, velocity, dist, any);
+						hit = Physics2D.CircleCast(lastpo2D, 0.77f*size, velocity, dist, any);
 						
 						if(hit){
 							impact2.GetComponent<Renderer>().enabled=true;

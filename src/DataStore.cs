@@ -1,8 +1,8 @@
 /*
  * Stores objects as XML text, encrypted with Rijndael and Base64-encoded, and reads them back the
- * same way. Save and Load keep the text under a PlayerPrefs key using UTF-8. SaveToFile and
- * LoadFromFile pass the XML through ASCII and keep it in a text file under Resources/system. Each
- * load must match its save, because the text encoding and the key must agree.
+ * same way. Save and Load keep the text under a PlayerPrefs key, SaveToFile and LoadFromFile in a
+ * text file under Resources/system, all using UTF-8. Each load must match its save, because the
+ * key must agree.
  */
 using UnityEngine;
 using System;
@@ -38,8 +38,7 @@ public class DataStore  : MonoBehaviour {
 
 		using(MemoryStream memoryStream = new MemoryStream()){
 			xmlSerializer.Serialize(memoryStream , instance);
-			// ASCII turns any non-ASCII character into '?' before encryption.
-			string strEncrypted = Encrypt(Encoding.ASCII.GetString(memoryStream.ToArray()));
+			string strEncrypted = Encrypt(Encoding.UTF8.GetString(memoryStream.ToArray()));
 			var formatted = Encoding.UTF8.GetBytes(strEncrypted);
 			
 			// Saved under Resources/system so LoadFromFile can find it by name, without the
@@ -77,7 +76,7 @@ public class DataStore  : MonoBehaviour {
 		T instance;
 		string text = dump.text ;
 
-		using(MemoryStream stream = new MemoryStream(Encoding.ASCII. GetBytes(Decrypt(text)))){
+		using(MemoryStream stream = new MemoryStream(Encoding.UTF8. GetBytes(Decrypt(text)))){
 			instance =(T) xmlSerializer.Deserialize(stream);
 		}
 		

@@ -336,6 +336,8 @@ public class JukeBox : MonoBehaviour {
 					break;
 				}
 			}
+			if (!added)
+				break;
 		}
 		PlaySequence(chan, clips, true, nextevent);
 	}

@@ -148,6 +148,7 @@ public class SocialAct : MonoBehaviour {
 	/// opened instead, and leftApp is cleared for the next attempt.
 	/// </summary>
 	IEnumerator OpenTwitterPage() {
+		leftApp = false;
 		Application.OpenURL("twitter://post?message="+WWW.EscapeURL("@MagicShotScore"));
 		yield return new WaitForSeconds(1f);
 		if(leftApp) {
@@ -210,7 +211,7 @@ public class SocialAct : MonoBehaviour {
 		
 		intentObject.Call<AndroidJavaObject>("putExtra", intentObj.GetStatic<string>("EXTRA_TEXT"), toshare);
 		intentObject.Call<AndroidJavaObject>("putExtra", intentObj.GetStatic<string>("EXTRA_STREAM"), uri);
-		intentObject.Call<AndroidJavaObject>("setType", "text/plain");
+		intentObject.Call<AndroidJavaObject>("setType", "image/png");
 		
 		// later to open share menu:
 		AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");

@@ -555,7 +555,9 @@ public class TableGenerator : MonoBehaviour {
 				centreCollider.GetComponent<Renderer>().enabled = false;
 			}
 
+			isTableInit = false;
 			GenerateStructure();
+			verts = nverts = mf.sharedMesh.vertices;
 		}
 		else {
 			StopCoroutine("EvolTable");
@@ -826,8 +828,8 @@ public class TableGenerator : MonoBehaviour {
 
 			// BACK
 			centretris.Add(0);
-			centretris.Add(id2);
 			centretris.Add(id1);
+			centretris.Add(id2);
 
 			previous = vert2;
 		}

@@ -717,7 +717,7 @@ public class TouchAct : MonoBehaviour
 		Transform ret = null;
 		Vector3 finps = Vector3.zero;
 		
-		foreach(RaycastHit2D hit in Physics2D.RaycastAll(pos,pos + Vector3.forward * 100,5000,layer)) 
+		foreach(RaycastHit2D hit in Physics2D.RaycastAll(pos,Vector3.forward * 100,5000,layer)) 
 		{
 			if(hit.transform.tag == "MainCamera") 
 			{
@@ -759,7 +759,7 @@ public class TouchAct : MonoBehaviour
 		Vector3 ndir = -dir.normalized;
 		while(ind < 0.4f)
 		{
-			ind+=Time.deltaTime;
+			ind+=0.1f;
 
 			transform.position = ndir * force - Vector3.forward * 10;
 			force *= -0.6f;

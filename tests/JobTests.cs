@@ -51,6 +51,9 @@ public class JobTests
 		Assert.Equal(new Vector3(0, 4, -1), Play.Obj("item1").transform.position);
 		Assert.Equal(new[] { "Journey", "Slots", "Insane", "Score" }, Enumerable.Range(0, 4).Select(i => Play.Text("item" + i)));
 		Assert.Equal("Carom", Play.Text("menutitle"));
+		// A tap between two items starts nothing.
+		Play.Do("tap 0 8", "wait 2");
+		Assert.Equal("menu", Application.loadedLevelName);
 
 		DataStore.Save("score1", 99);
 		DataStore.Save("level1", 30);
@@ -150,6 +153,19 @@ public class JobTests
 		Assert.Equal(6, ScoreAct.diff.id);
 		Assert.Equal(6, DataStore.Load<int>("level3"));
 
+		// A miss on the border beside the orange ball, then a shot that touches the red one alone.
+		Play.Game(0, 20);
+		BilleAct white = ScoreAct.diff.scBlanche;
+		white.transform.position = (Vector3)Physics2D.CircleCast(Vector2.zero, 0.8f, new Vector2(0, -1), 100, 1 << 8).centroid + Vector3.up;
+		ScoreAct.diff.scOrange.transform.position = white.transform.position + new Vector3(3, 1, 0);
+		ScoreAct.diff.scRouge.transform.position = new Vector3(0, 15, 0);
+		white.Run(new Vector3(0, -30, 0));
+		Assert.True(Play.Until(() => ScoreAct.diff.isReadytorun, 8));
+		ScoreAct.diff.scRouge.transform.position = white.transform.position + new Vector3(1, 1.2f, 0);
+		white.Run(new Vector3(0, 30, 0));
+		Assert.True(Play.Until(() => ScoreAct.diff.isReadytorun, 8));
+		Assert.Equal(20, ScoreAct.diff.id);
+
 		Play.Game(1);
 		Assert.Equal(2, ScoreAct.diff.nbBille);
 		Play.Miss();
@@ -194,6 +210,14 @@ public class JobTests
 		Assert.NotEqual(after, table.points);
 		Assert.Equal(form, TableGenerator.diff.destforme);
 		Assert.Equal(0, downs);
+
+		// A table made at once still wobbles.
+		Assert.True(Play.Until(() => ScoreAct.diff.isReadytorun, 8));
+		TableGenerator.diff.NewTable(9, true, true);
+		still = Play.Obj("table").GetComponent<MeshFilter>().sharedMesh.vertices;
+		ScoreAct.diff.scBlanche.transform.position = Vector3.zero;
+		ScoreAct.diff.scBlanche.Run(new Vector3(0, -60, 0));
+		Assert.True(Play.Until(() => Play.Obj("table").GetComponent<MeshFilter>().sharedMesh.vertices.SequenceEqual(still) == false, 2));
 		Play.NoErrors();
 	}
 
@@ -285,6 +309,12 @@ public class JobTests
 		Play.Do("tap 0 -6", "wait 1.5");
 		Assert.Null(Play.Obj("endscreen"));
 		Assert.False(TouchAct.diff.isUIOnly);
+
+		// The same tween to open and close: the open leaves the screen up.
+		Play.Game(3);
+		ScoreAct.diff.endScreen.transform.FindChild("pausetitle").GetComponent<AutoText>().closeTween = Tweens.smooth;
+		Play.Do("tap -15.9 29", "wait 1.5");
+		Assert.True(Play.Obj("resume"));
 		Play.NoErrors();
 	}
 
@@ -351,6 +381,7 @@ public class JobTests
 		Assert.Contains("text=I scored 0 in Slots! #MagicShot http://play.google.com", printed);
 		string png = printed.Split("stream=file://")[1].Split('\n')[0].Trim();
 		Assert.True(File.Exists(png));
+		Assert.Contains("type=image/png", printed);
 		Assert.True(Play.Obj("endscreen"));
 
 		Play.Menu();
@@ -389,6 +420,17 @@ public class JobTests
 		Assert.Null(JukeBox.diff.Channels[3].clip);
 		Play.Do("wait 15");
 		Assert.NotNull(JukeBox.diff.Channels[3].clip);
+
+		// A box whose first channel has no clip goes on mixing.
+		Play.Game(3);
+		JukeBox box = Resources.Load<GameObject>("system/jukebox3").GetComponent<JukeBox>();
+		box.Channel1 = new AudioClip[0];
+		box.channel1Odd = 1;
+		TouchAct.diff.SetSound();
+		var mixing = new System.Threading.Thread(() => Play.Do("wait 3")) { IsBackground = true };
+		mixing.Start();
+		Assert.True(mixing.Join(30000));
+		Assert.True(JukeBox.diff.GetComponent<AudioSource>().isPlaying);
 		Play.NoErrors();
 	}
 

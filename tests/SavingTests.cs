@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -18,5 +19,10 @@ public class SavingTests
 		Engine.Reset(dir);
 		Assert.Equal(4242, DataStore.Load<int>("score1"));
 		Assert.Equal(new Vector3(1.5f, -2, 0), DataStore.Load<Vector3>("blanche1"));
+
+		// A data file keeps a name that ASCII lacks.
+		DataStore.SaveToFile("savingtest", new List<City> { new City { name = "Besançon" } });
+		Assert.Equal("Besançon", DataStore.LoadFromFile<List<City>>("savingtest")[0].name);
+		File.Delete(Path.Combine(Application.dataPath, "Resources", "system", "savingtest.txt"));
 	}
 }
