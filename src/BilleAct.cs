@@ -283,7 +283,7 @@ public class BilleAct : MonoBehaviour
         float jelly = TableGenerator.diff.jelly;
         if (lastvelo > 10000)
         {
-            Vector3 pos = (Vector3)contacts[0].point;
+            Vector3 pos = contacts[0].point;
             impact.transform.position = pos;
             impact.Emit(6);
             TouchAct.diff.CamShake(speed / (0.7f + jelly / 3), pos - transform.position);

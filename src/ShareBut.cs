@@ -46,7 +46,7 @@ public class ShareBut : TapAct {
 		if(Application.loadedLevelName == "frenchy") {
 			string textTmp;
 			// Mode 0 selects template index 0; every other mode shares template index 1.
-			int mode = (int)ScoreAct.diff.mode;
+			int mode = ScoreAct.diff.mode;
 			if(mode == 0) {
 				textTmp = SpeechAct.diff.GetUIText("sharescreen",0);
 			}

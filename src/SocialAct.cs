@@ -232,7 +232,7 @@ public class SocialAct : MonoBehaviour {
 	/// </summary>
 	public void ShowTrophee () {
 		if(ScoreAct.diff) {
-			int mode = (int)ScoreAct.diff.mode;
+			int mode = ScoreAct.diff.mode;
 			PlayGamesPlatform.Instance.ShowLeaderboardUI(AndroidIds("mode"+mode));
 		}
 		else {

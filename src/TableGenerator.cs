@@ -172,7 +172,7 @@ public class TableGenerator : MonoBehaviour {
 		List<Vector2> ltb = new List<Vector2>(refBord);
 
 		for(int i=0; i<tv.Length; i++) {
-			Vector2 tvi = (Vector2)tv[i];
+			Vector2 tvi = tv[i];
 			if(ltb.Contains(tvi)) refIdVert[ltb.LastIndexOf(tvi)] = i;
 		}
 	}
@@ -192,7 +192,7 @@ public class TableGenerator : MonoBehaviour {
 		if(id>2764 && ScoreAct.diff.mode==0 && city!=null) {
 			char[] cc = city.name.ToCharArray();
 			int rmd = Utils.RandInt(1,cc.Length);
-			cc[rmd] = (char)(((int)cc[rmd])+1);
+			cc[rmd] = (char)(cc[rmd]+1);
 
 			sequence.colBord = Color.Lerp(sequence.colBord,Color.black,.01f);
 			sequence.colTable = Color.Lerp(sequence.colTable,Color.black,.01f);
@@ -349,7 +349,7 @@ public class TableGenerator : MonoBehaviour {
 				newBordPos = (eclat % 2 == 0) ? nvec*(Mathf.PingPong(eclat*.4f,1.1f-frequence)*.5f+.7f)*(.5f+taille/3f) : nvec*(.6f+taille/3f)*(0.5f+amplitude*.5f);
 				break;
 			case Schematic.destructure: // destructure
-				float pping = (Mathf.PingPong(modif,(float)(nbBord/2)))*2/nbBord;
+				float pping = (Mathf.PingPong(modif,nbBord/2))*2/nbBord;
 				newBordPos = nvec*(.6f+taille/4f)*(1f+0.8f*0.25f * (pping*amplitude) * Mathf.Cos(modif*Mathf.PI*frequence/3f + (decal*3)));
 				break;
 			case Schematic.coussin: // coussin
@@ -358,7 +358,7 @@ public class TableGenerator : MonoBehaviour {
 				newBordPos = nvec*nmodif;
 				break;
 			case Schematic.deform: // deform
-				float pping2 = (Mathf.PingPong(modif*6*frequence/(float)nbBord,1));
+				float pping2 = (Mathf.PingPong(modif*6*frequence/nbBord,1));
 				newBordPos = nvec*(0.75f+taille/4-pping2*amplitude*.5f);
 				break;
 			case Schematic.eclatecercle: // ECLATECERCLE
@@ -369,7 +369,7 @@ public class TableGenerator : MonoBehaviour {
 				break;
 			case Schematic.geometrique: // geometrique
 				int pingmodif = (int)Mathf.PingPong(modif,nbBord/3f);
-				int eclatex = ((int)pingmodif - (int)pingmodif % quartiers)/quartiers;
+				int eclatex = (pingmodif - pingmodif % quartiers)/quartiers;
 				float gomodif = Mathf.Clamp((0.6f+modif/nbBord-(amplitude*.3f))*1.4f,0.4f,1f);
 				newBordPos = (eclatex % 2 == 0) ? nvec*(.5f+taille/3f)*gomodif : nvec*(.4f+taille/3f);
 				break;
@@ -390,7 +390,7 @@ public class TableGenerator : MonoBehaviour {
 				break;
 			case Schematic.squeeze: // SQUEEZE
 				int eclat3 = ((int)modif - (int)modif % quartiers)/quartiers;
-				float tmodif3 = Mathf.Clamp(.01f + 2.4f*modif/(float)(nbBord),0.8f,1.2f);
+				float tmodif3 = Mathf.Clamp(.01f + 2.4f*modif/nbBord,0.8f,1.2f);
 				newBordPos = (eclat3 % 4 == 0) ? nvec*(.5f+taille*.3f)/tmodif3 : nvec*(tmodif3+amplitude*.3f-.5f);
 				break;
 			case Schematic.warzone: // WARZONE
@@ -757,7 +757,7 @@ public class TableGenerator : MonoBehaviour {
 
 		for(int i=0; i<refIdVert.Length; i++) {
 			int vid = (i==0) ? refIdVert[nbBord-1] : refIdVert[i];
-			verto[vid] = GetBordPos((Vector3)refBord[i],i);
+			verto[vid] = GetBordPos(refBord[i],i);
 			bord[i] = (i==bord.Length-1) ? bord[0] : (Vector2)verto[vid];
 		}
 
@@ -939,8 +939,8 @@ public class TableGenerator : MonoBehaviour {
 
 		if(closestVert == -1) return;
 
-		if(isCentre) StartCoroutine("WobblingCentre",new Vector3(strength,closestVert,(float)idVertCLose));
-		else StartCoroutine("Wobbling",new Vector3(strength,closestVert,(float)idVertCLose));
+		if(isCentre) StartCoroutine("WobblingCentre",new Vector3(strength,closestVert,idVertCLose));
+		else StartCoroutine("Wobbling",new Vector3(strength,closestVert,idVertCLose));
 	}
 
 	IEnumerator Wobbling(Vector3 data) { // TABLE DEFORMATION ON CONTACT
@@ -957,7 +957,7 @@ public class TableGenerator : MonoBehaviour {
 		int sens = 1;
 		for(int i=1; i<orderedIds.Length; i++) { // go right then left of centreVert
 			nextId += i*sens;
-			orderedIds[i] = refIdVert[(int)Mathf.Repeat(nextId,(float)refIdVert.Length)];
+			orderedIds[i] = refIdVert[(int)Mathf.Repeat(nextId,refIdVert.Length)];
 			sens = (sens==1) ? -1 : 1;
 		}
 
@@ -1015,7 +1015,7 @@ public class TableGenerator : MonoBehaviour {
 		int sens = 1;
 		for(int i=1; i<orderedIds.Length; i++) { // go right then left of centreVert
 			nextId += i*sens;
-			orderedIds[i] = (int)Mathf.Repeat(nextId,(float)nbBord);
+			orderedIds[i] = (int)Mathf.Repeat(nextId,nbBord);
 			sens = (sens==1) ? -1 : 1;
 		}
 
