@@ -253,8 +253,7 @@ public class BilleAct : MonoBehaviour
         isRunning = true;
         StopCoroutine("ReposBille");
         circle.enabled = true;
-        float force2 = force.sqrMagnitude;
-        GetComponent<Rigidbody2D>().AddForce(force.normalized * force2 / 50);
+        GetComponent<Rigidbody2D>().AddForce(force.normalized * force.sqrMagnitude / 50);
         ScoreAct.diff.StartRun();
 
         if (!isBlanche)
@@ -483,7 +482,6 @@ public class BilleAct : MonoBehaviour
         float t = 0;
         while (t < 1)
         {
-            float s = Mathf.Lerp(0.75f, 1, t * t);
             PosTraine(ang, t);
             t += Time.deltaTime * 6;
             yield return 0;

@@ -241,8 +241,7 @@ public class ControllerAct : TapAct {
 	/// Force points away from the drag: dragging 10 units down gives 200 up.
 	/// </summary>
 	private Vector3 SetForce(Vector3 npos){
-		Vector3 nforce=  (oripos-npos)*20;
-		return nforce;
+		return (oripos-npos)*20;
 	}
 
 	public override void tapDragStop (Vector3 pos){
@@ -291,7 +290,6 @@ public class ControllerAct : TapAct {
 			Vector3 velocity=(oripos-(lastpos+modif))*20;
 			Vector3 last_pos=billeSc[0].transform.position;
 
-			float velomagn = velocity.magnitude;
 			// A 6-unit drag gives velocity 120 and dist 14400/600 = 24.
 			dist = (velocity.sqrMagnitude) /(600);
 

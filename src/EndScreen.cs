@@ -59,7 +59,7 @@ public class EndScreen : MonoBehaviour {
 		TouchAct.diff.OpenMenu(true);
 		
 		// mode indexes modeColor, so it must fall within that array.
-		Color col = tablenameTxt.color=nbrankTxt.color=nbshotTxt.color=nbtableTxt.color=scoreTxt.color=modeColor[mode];
+		tablenameTxt.color=nbrankTxt.color=nbshotTxt.color=nbtableTxt.color=scoreTxt.color=modeColor[mode];
 		
 		
 		scoreTxt.text=  string.Format("{0:n0}", score);

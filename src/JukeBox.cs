@@ -49,7 +49,6 @@ public class JukeBox : MonoBehaviour {
 	void Awake() {
 		MainLoop = GetComponent<AudioSource>();
 		
-		int ind = 0;
 		diff = this;
 
 		if (PlayerPrefs.GetInt("sfx") == -1) {
@@ -207,7 +206,6 @@ public class JukeBox : MonoBehaviour {
 			} else {
 				MainLoop.mute = true;
 			}
-			int bid = Utils.GetRange("beat" + lid + "loop" + abcid, 0, Beats.Length);
 			if (Utils.GetFloat("odds" + lid + "loop") < drumsOdd) {
 				offloop = false;
 				SetSequ(lid, abcid, 1, nextEventTime);

@@ -69,17 +69,13 @@ public class ShareBut : TapAct {
 				// FaceUp counts as portrait. Because isPortrait flips here, the renderer and
 				// collider are toggled once per orientation change rather than every second.
 				if(isPortrait && Input.deviceOrientation != DeviceOrientation.Portrait && Input.deviceOrientation != DeviceOrientation.FaceUp) {
-					BoxCollider2D bcol = GetComponent<BoxCollider2D>();
-					bool onoff = isPortrait = false;
-					GetComponentInChildren<Renderer>().enabled = bcol.enabled = onoff;	
+					GetComponentInChildren<Renderer>().enabled = GetComponent<BoxCollider2D>().enabled = isPortrait = false;
 				}
 				// isForceHidden blocks only the re-show, so after Hide() the button stays hidden
 				// through portrait returns until Show() is called.
 				if(!isForceHidden && !isPortrait) {
 					if(Input.deviceOrientation == DeviceOrientation.Portrait || Input.deviceOrientation == DeviceOrientation.FaceUp) { 
-						BoxCollider2D bcol = GetComponent<BoxCollider2D>();
-						bool onoff = isPortrait = true;
-						GetComponentInChildren<Renderer>().enabled = bcol.enabled = onoff;
+						GetComponentInChildren<Renderer>().enabled = GetComponent<BoxCollider2D>().enabled = isPortrait = true;
 					}
 				}
 			}

@@ -473,8 +473,7 @@ public class TableGenerator : MonoBehaviour {
 		StartCoroutine("EvolTable");
 	}
 
-	public int NewTable(int nid, bool updateInfo, bool direct=false) {
-		int newid = nid;
+	public int NewTable(int newid, bool updateInfo, bool direct=false) {
 		StopCoroutine("Wobbling");
 		isWobbling = false;
 
@@ -735,8 +734,6 @@ public class TableGenerator : MonoBehaviour {
 
 	IEnumerator InsaneAcc() {
 		float t = 0f;
-
-		Material insane = GetComponent<Renderer>().sharedMaterial;
 
 		while(true) {
 			float n = Mathf.Lerp(0.08f,0.01f,Mathf.PingPong(t*2,1));

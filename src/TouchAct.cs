@@ -713,9 +713,7 @@ public class TouchAct : MonoBehaviour
 		if(lastpo == "down") downpos = pos;
 		else if(lastpo == "up") uppos = pos;
 		
-		Vector3 campos = Camera.main.transform.position;
 		Transform ret = null;
-		Vector3 finps = Vector3.zero;
 		
 		foreach(RaycastHit2D hit in Physics2D.RaycastAll(pos,Vector3.forward * 100,5000,layer)) 
 		{
@@ -726,12 +724,11 @@ public class TouchAct : MonoBehaviour
 			else if(hit.transform.GetComponent<TapAct>())
 			{
 				ret = hit.transform;
-				finps = hit.point;
 				
 				if(lastpo == "down")
-					lastPoint = finps;
+					lastPoint = hit.point;
 				else if(lastpo == "up")
-					lastPointUp = finps;
+					lastPointUp = hit.point;
 
 				return ret;
 			}
