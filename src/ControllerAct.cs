@@ -362,7 +362,7 @@ public class ControllerAct : TapAct {
 						float oangle=Vector3.Angle(velocity, -hit.normal)/114;
 						// (1−cos(2π·x^0.45))/2: no deflection head-on, the full 54° near 24° of
 						// incidence, and about 5° at 90°.
-						float sin=0.5f + Mathf.Cos(Mathf.PI + 6.2831855f*Mathf.Pow(oangle,0.45f))/2;
+						float sin=0.5f + Mathf.Cos(Mathf.PI + 2*Mathf.PI*Mathf.Pow(oangle,0.45f))/2;
 						float bsigne = -Mathf.Sign(Vector3.Cross(velocity, -hit.normal).z);
 						
 						

@@ -66,7 +66,7 @@ public class TableGenerator : MonoBehaviour {
 	//for diff instance
 	public static TableGenerator diff;
 
-	//P4 centre collider
+	//centre collider
 	private Schematic forme;
 	public	PolygonCollider2D centreCollider;
 	public	MeshFilter centreFilter;
@@ -419,7 +419,7 @@ public class TableGenerator : MonoBehaviour {
 		return allCities[nid].name;
 	}
 
-	public void Deforme(float dec, float frequ, float tai) { // from Phase4 settings
+	public void Deforme(float dec, float frequ, float tai) {
 		decal = Mathf.Repeat(decal+dec,1f);
 		frequence = Mathf.Repeat(frequence+frequ,1);
 		amplitude = 0.2f+Mathf.Repeat(amplitude+tai,0.8f);
@@ -525,7 +525,7 @@ public class TableGenerator : MonoBehaviour {
 			}
 		}
 
-	//----------------------------------- phase 5 gaps
+	//----------------------------------- gaps
 		if(destforme == Schematic.gaps) {
 			ScoreAct.diff.scRight.GetComponent<Collider2D>().isTrigger = ScoreAct.diff.scLeft.GetComponent<Collider2D>().isTrigger = ScoreAct.diff.scBottom.GetComponent<Collider2D>().isTrigger = ScoreAct.diff.scTop.GetComponent<Collider2D>().isTrigger = true;
 		}
