@@ -290,8 +290,8 @@ public class BilleAct : MonoBehaviour
 
         if (jelly > 0)
         {
-            float tierbum = Mathf.Clamp(jelly * speed / 60000f, 0.05f, 0.4f);
-            TableGenerator.diff.Wobble(transform.position, tierbum, isCentre);
+            float strength = Mathf.Clamp(jelly * speed / 60000f, 0.05f, 0.4f);
+            TableGenerator.diff.Wobble(transform.position, strength, isCentre);
         }
     }
 

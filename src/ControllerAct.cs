@@ -288,7 +288,7 @@ public class ControllerAct : TapAct {
 		while(true){
 
 			Vector3 velocity=(oripos-(lastpos+modif))*20;
-			Vector3 last_pos=billeSc[0].transform.position;
+			Vector3 ballpos=billeSc[0].transform.position;
 
 			// A 6-unit drag gives velocity 120 and dist 14400/600 = 24.
 			dist = (velocity.sqrMagnitude) /(600);
@@ -305,9 +305,9 @@ public class ControllerAct : TapAct {
 
 			// shooting
 			if(noHint==false){
-				Vector2 lastpo2D = last_pos;
+				Vector2 ballpos2D = ballpos;
 				// If noHint is set, the prediction is skipped, but the wobble is still computed.
-				RaycastHit2D hit = Physics2D.CircleCast(lastpo2D, 0.77f*size, velocity, dist, any);
+				RaycastHit2D hit = Physics2D.CircleCast(ballpos2D, 0.77f*size, velocity, dist, any);
 				
 				if(hit){
 					
@@ -327,7 +327,7 @@ public class ControllerAct : TapAct {
 					impact1.transform.position=(Vector3)hit.point +Vector3.forward;
 					// The bounce starts from the ball's centre at contact, not from the contact
 					// point.
-					last_pos=hit.centroid;
+					ballpos=hit.centroid;
 
 					
 					if(ty=="bande" || ty=="centre"){
@@ -343,9 +343,9 @@ public class ControllerAct : TapAct {
 						
 						// Starting 2 units ahead stops the cast from hitting the same collider
 						// again.
-						lastpo2D = last_pos + (velocity.normalized*2);
+						ballpos2D = ballpos + (velocity.normalized*2);
 						
-						hit = Physics2D.CircleCast(lastpo2D, 0.77f*size, velocity, dist, any);
+						hit = Physics2D.CircleCast(ballpos2D, 0.77f*size, velocity, dist, any);
 						
 						if(hit){
 							impact2.GetComponent<Renderer>().enabled=true;
@@ -367,9 +367,9 @@ public class ControllerAct : TapAct {
 						
 						
 						velocity=Quaternion.AngleAxis(bsigne*sin*54, Vector3.forward) *velocity;
-						lastpo2D = last_pos + (velocity.normalized*2);
+						ballpos2D = ballpos + (velocity.normalized*2);
 						
-						hit = Physics2D.CircleCast(lastpo2D, 0.77f*size, velocity, dist, any);
+						hit = Physics2D.CircleCast(ballpos2D, 0.77f*size, velocity, dist, any);
 						
 						if(hit){
 							impact2.GetComponent<Renderer>().enabled=true;

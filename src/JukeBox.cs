@@ -13,7 +13,7 @@ public static class CoroutineUtil {
 }
 
 public class JukeBox : MonoBehaviour {
-	private float oriMainOdd, oriDrumsOdd, oriChannel1Odd, oriChannel2Idd;
+	private float oriMainOdd, oriDrumsOdd, oriChannel1Odd, oriChannel2Odd;
 	[Range(0.0f, 1.0f)]
 	public float mainOdd = 0.5f, drumsOdd = 0.7f, channel1Odd = 0.6f, channel2Odd = 0.4f;
 	public float cst = 0.06f;

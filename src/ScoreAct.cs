@@ -1063,18 +1063,18 @@ public class ScoreAct : TapAct {
 
 	void SmallBalls(float size) {
 		float ballsize = 2.8125f * size;
-		float forcebilles = 0.04f * size;
+		float massbilles = 0.04f * size;
 		Transform curtrans = scRouge.transform;
 		curtrans.localScale = scOrange.transform.localScale = curtrans.localScale = new Vector3(ballsize, ballsize, 1);
-		scRouge.GetComponent<Rigidbody2D>().mass = scOrange.GetComponent<Rigidbody2D>().mass = curtrans.GetComponent<Rigidbody2D>().mass = forcebilles;
+		scRouge.GetComponent<Rigidbody2D>().mass = scOrange.GetComponent<Rigidbody2D>().mass = curtrans.GetComponent<Rigidbody2D>().mass = massbilles;
 		ControllerAct.diff.DisableHint();
 	}
 
 	void SmallWhite(float size) {
 		float ballsize = 2.8125f * size;
-		float forcebilles = 0.04f * size;
+		float massbilles = 0.04f * size;
 		scBlanche.transform.localScale = new Vector3(ballsize, ballsize, 1);
-		scBlanche.GetComponent<Rigidbody2D>().mass = forcebilles;
+		scBlanche.GetComponent<Rigidbody2D>().mass = massbilles;
 		ControllerAct.diff.DisableHint();
 	}
 

@@ -363,9 +363,9 @@ public class TableGenerator : MonoBehaviour {
 				break;
 			case Schematic.eclatecercle: // ECLATECERCLE
 				float sizer = (14+taille*3f)*sAR;
-				float mowd = 3.0f*amplitude;
+				float amplisized = 3.0f*amplitude;
 				int eclat2 = ((int)modif - (int)modif % quartiers)/quartiers;
-				newBordPos = eclat2 % 2 == 0 ? nvec.normalized*(Mathf.PingPong(eclat2*.4f,1.1f-frequence)*.5f+.7f)*sizer : nvec.normalized*(sizer+mowd);
+				newBordPos = eclat2 % 2 == 0 ? nvec.normalized*(Mathf.PingPong(eclat2*.4f,1.1f-frequence)*.5f+.7f)*sizer : nvec.normalized*(sizer+amplisized);
 				break;
 			case Schematic.geometrique: // geometrique
 				int pingmodif = (int)Mathf.PingPong(modif,nbBord/3f);
@@ -584,43 +584,43 @@ public class TableGenerator : MonoBehaviour {
 	}
 
 	Vector3 ModPos(int cid, int rid, Sides side, Vector3 vec) { // Adjust location of a vertex in a cube of 4 verts
-		int isTop = -1;
+		int idBord = -1;
 
 		Vector3 newvec = origin + vec;
 
 		if(cid==0 && rid==0 && side==Sides.topright) {
-			isTop = 0;
+			idBord = 0;
 			tapis[0] = newvec;
 		}
 		else if(cid>0 && cid<cols-1 && rid==0 && (side==Sides.topright||side==Sides.topleft) ) { // top collider
-			isTop = side==Sides.topleft ? cid-1 : cid; 
+			idBord = side==Sides.topleft ? cid-1 : cid; 
 		}
 		else if((cid==cols-1) && ((rid==0 && side==Sides.topleft) || (rid==1 && side==Sides.botleft))) {
-			isTop = cols-2;
+			idBord = cols-2;
 			tapis[1] = newvec;
 		}
 		else if(cid==cols-1 && (rid<rows-1 && rid>0) && (side==Sides.topleft||side==Sides.botleft) ) { // right collider
-			isTop = side==Sides.botleft ? cols-3+rid : cols-2+rid ;
+			idBord = side==Sides.botleft ? cols-3+rid : cols-2+rid ;
 		}
 		else if(cid==cols-1 && (rid==rows-1 && side==Sides.botleft) ) {
-			isTop = cols-2+rows-2;
+			idBord = cols-2+rows-2;
 			tapis[2] = newvec;
 		}	
 		else if(cid>0 && cid<cols-1 && (rid==rows-1 && (side==Sides.botright||side==Sides.botleft)) ) { // bot collider
-			isTop = side==Sides.botright ? (cols-2)*2+rows-2-cid : (cols-2)*2+rows-1-cid ;
+			idBord = side==Sides.botright ? (cols-2)*2+rows-2-cid : (cols-2)*2+rows-1-cid ;
 		}
 		else if(cid==0 && (rid==rows-1 && side==Sides.botright) ) { // bot collider
 			tapis[3] = newvec;
-			isTop = (cols-2)*2+rows-2;
+			idBord = (cols-2)*2+rows-2;
 		}
 		else if(cid==0 && (rid<rows-1 && rid>0) && (side==Sides.topright||side==Sides.botright) ) { // left collider
-			isTop = side==Sides.topright ? (cols-2)*2+(rows-2)+(rows-2)-rid : (cols-2)*2+(rows-2)+(rows-1)-rid ;
+			idBord = side==Sides.topright ? (cols-2)*2+(rows-2)+(rows-2)-rid : (cols-2)*2+(rows-2)+(rows-1)-rid ;
 		}
 
-		if(isTop>-1) {
-			newvec = GetBordPos(newvec,isTop);
+		if(idBord>-1) {
+			newvec = GetBordPos(newvec,idBord);
 
-			bord[isTop] = (isTop==bord.Length-1) ? bord[0] : (Vector2)newvec;
+			bord[idBord] = (idBord==bord.Length-1) ? bord[0] : (Vector2)newvec;
 
 			return newvec;
 		}
@@ -912,7 +912,7 @@ public class TableGenerator : MonoBehaviour {
 
 		int closestVert = -1;
 		float lastSqDist = 10000f;
-		int idVertCLose = 0;
+		int idVertClose = 0;
 
 		if(isCentre) {
 			for(int i=0; i<vertsCentre.Length; i++) {
@@ -928,7 +928,7 @@ public class TableGenerator : MonoBehaviour {
 				float sqdist = Vector3.SqrMagnitude(verts[refIdVert[i]]-centre);
 				if(sqdist < lastSqDist) {
 					closestVert = refIdVert[i];
-					idVertCLose = i;
+					idVertClose = i;
 					lastSqDist = sqdist;
 				}
 			}
@@ -936,8 +936,8 @@ public class TableGenerator : MonoBehaviour {
 
 		if(closestVert == -1) return;
 
-		if(isCentre) StartCoroutine("WobblingCentre",new Vector3(strength,closestVert,idVertCLose));
-		else StartCoroutine("Wobbling",new Vector3(strength,closestVert,idVertCLose));
+		if(isCentre) StartCoroutine("WobblingCentre",new Vector3(strength,closestVert,idVertClose));
+		else StartCoroutine("Wobbling",new Vector3(strength,closestVert,idVertClose));
 	}
 
 	IEnumerator Wobbling(Vector3 data) { // TABLE DEFORMATION ON CONTACT
@@ -969,8 +969,8 @@ public class TableGenerator : MonoBehaviour {
 					float step = propa-i;
 					if(step < 11) {
 						float amount = Mathf.Sin(2*Mathf.PI*step/8) * strength * 0.2f /(0.2f+t*t*t*.5f);
-						Vector3 zloom = verts[orderedIds[i]];
-						nverts[orderedIds[i]] = zloom + zloom.normalized * amount;
+						Vector3 oriVert = verts[orderedIds[i]];
+						nverts[orderedIds[i]] = oriVert + oriVert.normalized * amount;
 					}
 				}
 			}
@@ -1027,8 +1027,8 @@ public class TableGenerator : MonoBehaviour {
 					float step = propa-i;
 					if(step < 11) {
 						float amount = Mathf.Sin(2*Mathf.PI*step/8) * strength * 0.2f /(0.2f+t*t*t*.5f);
-						Vector3 zloom = vertsCentre[orderedIds[i]];
-						nvertsCentre[orderedIds[i]] = zloom - zloom.normalized * amount;
+						Vector3 oriVert = vertsCentre[orderedIds[i]];
+						nvertsCentre[orderedIds[i]] = oriVert - oriVert.normalized * amount;
 					}
 				}
 			}

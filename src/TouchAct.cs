@@ -991,11 +991,11 @@ public class TouchAct : MonoBehaviour
 
 	public void PaintVertex(Transform targ, Color color)
 	{
-		MeshFilter mak = targ.GetComponent<MeshFilter>();
-		Color[] colors = new Color[mak.mesh.vertexCount];
-		for(int i = 0; i < mak.mesh.vertexCount; i++)
+		MeshFilter mf = targ.GetComponent<MeshFilter>();
+		Color[] colors = new Color[mf.mesh.vertexCount];
+		for(int i = 0; i < mf.mesh.vertexCount; i++)
 		{ colors[i] = color; }
-		mak.mesh.colors = colors;
+		mf.mesh.colors = colors;
 
 	}
 
